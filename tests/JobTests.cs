@@ -70,6 +70,15 @@ public class JobTests : IDisposable
         manager.sampleUIs[index].OpenPicker();
     }
 
+    // Picks the tone for kick1, selects samples 44100 to 52920 and presses the editor's play button.
+    private void PreviewKick1Selection()
+    {
+        Pick(0);
+        editor.sliderFrom.value = 0.5f;
+        editor.sliderTo.value = 0.6f;
+        editor.PlaySound();
+    }
+
     private static Color Pixel(RawImage image, int x, int y)
     {
         return ((Texture2D)image.texture).GetPixel(x, y);
@@ -146,10 +155,7 @@ public class JobTests : IDisposable
     [Fact]
     public void PreviewBuildsTheSelectionAndToggles()
     {
-        Pick(0);
-        editor.sliderFrom.value = 0.5f;
-        editor.sliderTo.value = 0.6f;
-        editor.PlaySound();
+        PreviewKick1Selection();
         var source = editor.GetComponent<AudioSource>();
         var data = new float[source.clip.samples];
         source.clip.GetData(data, 0);
@@ -162,10 +168,7 @@ public class JobTests : IDisposable
     [Fact]
     public void DoneSavesTheSelectionAndReloadsTheSlot()
     {
-        Pick(0);
-        editor.sliderFrom.value = 0.5f;
-        editor.sliderTo.value = 0.6f;
-        editor.PlaySound();
+        PreviewKick1Selection();
         editor.Done();
         Assert.Equal(tone[44100..52920].SelectMany(BitConverter.GetBytes), File.ReadAllBytes("../Samples/kick1.raw"));
         Assert.Equal(8820, manager.sampleUIs[0].GetComponent<AudioSource>().clip.samples);
