@@ -122,8 +122,9 @@ public class SampleEditorUI : MonoBehaviour
 
         var info = "From: " + fromSample + "\nTo: " + toSample + "\nSamples: " + (toSample - fromSample) + "\nMax: " +
                    maxSamples;
-        // The Done button is only enabled while the selected length fits the slot limit.
-        if (toSample - fromSample > maxSamples)
+        // The Done button is only enabled while the selection holds at least one sample and fits the
+        // slot limit.
+        if (toSample - fromSample > maxSamples || toSample == fromSample)
         {
             doneButton.enabled = false;
             doneButton.GetComponent<CanvasGroup>().alpha = 0.5f;
@@ -168,16 +169,17 @@ public class SampleEditorUI : MonoBehaviour
 
         var fromSample = (int)(fromPos * fullSamples.Length);
         var toSample = (int)(toPos * fullSamples.Length);
-        // An empty selection creates a zero-length array, which is then passed to
-        // AudioClip.Create.
-        var fullSamplesArray = new float[toSample - fromSample];
+        // An empty selection gives one silent sample, because AudioClip.Create needs a length of at
+        // least 1.
+        var fullSamplesArray = new float[Math.Max(1, toSample - fromSample)];
 
         Debug.Log(fromSample + " " + toSample + " " + fullSamplesArray.Length);
         Array.Copy(fullSamples, fromSample, fullSamplesArray, 0, toSample - fromSample);
         var audioSources = GetComponents<AudioSource>();
 
-        // The clip is rebuilt from the current selection on every call, so Done saves exactly what
-        // was last played.
+        // A preview that ended by itself leaves nothing to stop.
+        playing = playing && audioSources[0].isPlaying;
+        // The clip is rebuilt from the current selection on every call.
         audioSources[0].clip = AudioClip.Create("clip", fullSamplesArray.Length, 1, 44100, false);
         audioSources[0].clip.SetData(fullSamplesArray, 0);
 
@@ -199,10 +201,11 @@ public class SampleEditorUI : MonoBehaviour
         playing = false;
         var audioSources = GetComponents<AudioSource>();
         audioSources[0].Stop();
-        // Saves the clip on the AudioSource. That is the last clip PlaySound built, or the full
-        // file if PlaySound was never called after Setup.
-        var testArray = new float[audioSources[0].clip.samples];
-        audioSources[0].clip.GetData(testArray, 0);
+        // Saves the current selection, the one the Done button was checked against.
+        var fromSample = (int)(Math.Min(sliderFrom.value, sliderTo.value) * fullSamples.Length);
+        var toSample = (int)(Math.Max(sliderFrom.value, sliderTo.value) * fullSamples.Length);
+        var testArray = new float[toSample - fromSample];
+        Array.Copy(fullSamples, fromSample, testArray, 0, testArray.Length);
         var shortArray = new short[testArray.Length];
 
         for (var i = 0; i < testArray.Length; i++)

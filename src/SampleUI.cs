@@ -16,6 +16,7 @@ public class SampleUI : MonoBehaviour
     private float[] clipData;
     private int[] samples;
     private string filename;
+    private Texture2D texture;
 
     public void Setup(string filename)
     {
@@ -51,8 +52,9 @@ public class SampleUI : MonoBehaviour
 
     public void DrawTexture()
     {
-        //create a 512x256 texture that represents samples, -32768 to 32768, draw it
-        var texture = new Texture2D(512, 256);
+        //create a 512x256 texture once, then redraw it to represent samples, -32768 to 32768
+        if (texture == null)
+            texture = new Texture2D(512, 256);
         //clear the texture
         for (var y = 0; y < 256; y++)
         {
@@ -64,10 +66,12 @@ public class SampleUI : MonoBehaviour
 
         var totalSamples = samples.Length;
         //y is 0 at the center of the texture, drawn mirrored up and down
-        for (var x = 0; x < 512 - 8; x++)
+        for (var x = 0; x < 512; x++)
         {
             var peak = 0;
-            for (var i = 1; i < 8; i++)
+            // Each column takes its peak from its own totalSamples/512 samples and the next one, so
+            // a file shorter than 512 samples still gives every column a sample.
+            for (var i = 0; i <= totalSamples / 512; i++)
             {
                 // A full-scale sample gives 128 pixels, half of the 256-pixel height around row
                 // 128.
@@ -138,7 +142,7 @@ public class SampleUI : MonoBehaviour
 
 
             //convert file into 16bit mono 44100 raw samples
-            var process = new Process
+            using var process = new Process
             {
                 StartInfo =
                 {
@@ -155,7 +159,10 @@ public class SampleUI : MonoBehaviour
             // earlier delete keeps a previous output from being read if ffmpeg writes nothing.
             process.Start();
             process.WaitForExit();
-            CutFile();
+            if (process.ExitCode == 0)
+                CutFile();
+            else
+                UnityEngine.Debug.LogError("ffmpeg could not convert " + paths[0]);
         }
     }
 

@@ -209,6 +209,12 @@ namespace UnityEngine
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
+            // As in Unity, a clip can't be empty.
+            if (lengthSamples < 1)
+            {
+                throw new ArgumentException("A clip needs at least one sample");
+            }
+
             return new AudioClip { data = new float[lengthSamples] };
         }
 

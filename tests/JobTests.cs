@@ -150,6 +150,10 @@ public class JobTests : IDisposable
         Assert.Equal(1f, editor.doneButton.GetComponent<CanvasGroup>().alpha);
         Assert.Equal(Color.blue * .2f, Pixel(editor.waveImage, 300, 0));
         Assert.Equal(Color.black, Pixel(editor.waveImage, 200, 0));
+
+        // An empty selection has nothing to save.
+        editor.sliderTo.value = 0.6f;
+        Assert.False(editor.doneButton.enabled);
     }
 
     [Fact]
@@ -168,10 +172,12 @@ public class JobTests : IDisposable
     [Fact]
     public void DoneSavesTheSelectionAndReloadsTheSlot()
     {
+        // The selection is saved as it stands, though it changed after the preview.
         PreviewKick1Selection();
+        editor.sliderTo.value = 0.55f;
         editor.Done();
-        Assert.Equal(tone[44100..52920].SelectMany(BitConverter.GetBytes), File.ReadAllBytes("../Samples/kick1.raw"));
-        Assert.Equal(8820, manager.sampleUIs[0].GetComponent<AudioSource>().clip.samples);
+        Assert.Equal(tone[44100..48510].SelectMany(BitConverter.GetBytes), File.ReadAllBytes("../Samples/kick1.raw"));
+        Assert.Equal(4410, manager.sampleUIs[0].GetComponent<AudioSource>().clip.samples);
         Assert.Equal(Color.white, Pixel(manager.sampleUIs[0].waveImage, 0, 129));
         Assert.False(editor.gameObject.activeSelf);
     }
