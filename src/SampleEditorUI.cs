@@ -32,7 +32,7 @@ public class SampleEditorUI : MonoBehaviour
         sliderTo.onValueChanged.AddListener(OnSliderToChanged);
     }
 
-    private void OnSliderToChanged(float arg0)
+    private void OnSliderToChanged(float value)
     {
         var fromPos = sliderFrom.value;
         var toPos = sliderTo.value;
@@ -48,7 +48,7 @@ public class SampleEditorUI : MonoBehaviour
         RedrawWaveImage(fromPos, toPos);
     }
 
-    private void OnSliderFromChanged(float arg0)
+    private void OnSliderFromChanged(float value)
     {
         var fromPos = sliderFrom.value;
         var toPos = sliderTo.value;
