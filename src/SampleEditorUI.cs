@@ -108,9 +108,7 @@ public class SampleEditorUI : MonoBehaviour
                 }
             }
 
-            var d = max;
-
-            for (var j = 0; j < d; j++)
+            for (var j = 0; j < max; j++)
             {
                 waveTexture.SetPixel(i, 64 + j, Color.cyan);
                 waveTexture.SetPixel(i, 64 - j, Color.cyan);

@@ -83,9 +83,7 @@ public class SampleUI : MonoBehaviour
                 }
             }
 
-            var d = peak;
-
-            for (var i = 0; i < d; i++)
+            for (var i = 0; i < peak; i++)
             {
                 texture.SetPixel(x, 128 + i, Color.white);
                 texture.SetPixel(x, 128 - i, Color.white);
