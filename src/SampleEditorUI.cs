@@ -169,17 +169,17 @@ public class SampleEditorUI : MonoBehaviour
         var toSample = (int)(toPos * fullSamples.Length);
         // An empty selection gives one silent sample, because AudioClip.Create needs a length of at
         // least 1.
-        var fullSamplesArray = new float[Math.Max(1, toSample - fromSample)];
+        var selectedSamples = new float[Math.Max(1, toSample - fromSample)];
 
-        Debug.Log(fromSample + " " + toSample + " " + fullSamplesArray.Length);
-        Array.Copy(fullSamples, fromSample, fullSamplesArray, 0, toSample - fromSample);
+        Debug.Log(fromSample + " " + toSample + " " + selectedSamples.Length);
+        Array.Copy(fullSamples, fromSample, selectedSamples, 0, toSample - fromSample);
         var audioSources = GetComponents<AudioSource>();
 
         // A preview that ended by itself leaves nothing to stop.
         playing = playing && audioSources[0].isPlaying;
         // The clip is rebuilt from the current selection on every call.
-        audioSources[0].clip = AudioClip.Create("clip", fullSamplesArray.Length, 1, 44100, false);
-        audioSources[0].clip.SetData(fullSamplesArray, 0);
+        audioSources[0].clip = AudioClip.Create("clip", selectedSamples.Length, 1, 44100, false);
+        audioSources[0].clip.SetData(selectedSamples, 0);
 
         // The same button toggles between play and stop.
         if (playing)
@@ -202,15 +202,15 @@ public class SampleEditorUI : MonoBehaviour
         // Saves the current selection, the one the Done button was checked against.
         var fromSample = (int)(Math.Min(sliderFrom.value, sliderTo.value) * fullSamples.Length);
         var toSample = (int)(Math.Max(sliderFrom.value, sliderTo.value) * fullSamples.Length);
-        var testArray = new float[toSample - fromSample];
-        Array.Copy(fullSamples, fromSample, testArray, 0, testArray.Length);
-        var shortArray = new short[testArray.Length];
+        var selectedSamples = new float[toSample - fromSample];
+        Array.Copy(fullSamples, fromSample, selectedSamples, 0, selectedSamples.Length);
+        var shortArray = new short[selectedSamples.Length];
 
-        for (var i = 0; i < testArray.Length; i++)
+        for (var i = 0; i < selectedSamples.Length; i++)
         {
             // 1.0f times 32768 is outside the short range, so the cast does not yield 32767 for a
             // full-scale sample.
-            shortArray[i] = (short)(testArray[i] * 32768);
+            shortArray[i] = (short)(selectedSamples[i] * 32768);
         }
 
         var fileData = new byte[shortArray.Length * 2];
